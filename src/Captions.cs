@@ -8,8 +8,7 @@ using NotesDocument = Microsoft.Office.Interop.Outlook;
 namespace DocumentumAddin
 {
     /// <summary>
-    /// Resource lookups for the configured language. Every text lookup uses the thread's UI culture
-    /// at the moment of the call.
+    /// Resource lookups for the configured language, on whichever thread the lookup is made.
     /// </summary>
     public class Captions
     {
@@ -25,9 +24,8 @@ namespace DocumentumAddin
                     System.Globalization.CultureInfo culture =
                         new System.Globalization.CultureInfo(Utils.LangCode);
 
-                    // GetString without a culture argument uses the thread's CurrentUICulture.
-                    // This setting happens only on the first access and only on that thread, so
-                    // lookups made later from another thread may use a different culture.
+                    // This setting happens only on the first access and only on that thread;
+                    // GetString passes the configured culture itself, so every thread gets it.
                     System.Threading.Thread.CurrentThread.CurrentUICulture = culture;
 
                     _RSM = new System.Resources.ResourceManager("DocumentumAddin.Res.Resource1",
@@ -40,7 +38,7 @@ namespace DocumentumAddin
 
         public static string GetString(string code)
         {
-            return RSM.GetString(code);
+            return RSM.GetString(code, System.Globalization.CultureInfo.GetCultureInfo(Utils.LangCode));
         }
     }
 }

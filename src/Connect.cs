@@ -360,8 +360,9 @@ namespace DocumentumAddin
                                 // save attachment to drive
                                 NotesDocument.Attachment att = ((AttachmentWrapper)frm.chkAttachmentList.CheckedItems[j]).getAttachment();
                                 // Each name gets a fresh path right before its save. For example,
-                                // two attachments named "a.pdf" become "a.pdf" and "a_1.pdf".
-                                string fileName = GetAvailableFileName(att.FileName, exportPath);
+                                // two attachments named "a.pdf" become "a.pdf" and "a_1.pdf". Any
+                                // folder part of the name is dropped, so the file stays in exportPath.
+                                string fileName = GetAvailableFileName(Path.GetFileName(att.FileName), exportPath);
                                 att.SaveAsFile(fileName);
                                 // append file to request
                                 if (filenames != "")

@@ -91,8 +91,8 @@ namespace DocumentumAddin
             {
                 if (_TargetUrl == null)
                 {
-                    RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\NESS\DCTM_AddIn");
-                    _TargetUrl = key.GetValue("TargetUrl").ToString();
+                    using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\NESS\DCTM_AddIn"))
+                        _TargetUrl = key.GetValue("TargetUrl").ToString();
                     if (!_TargetUrl.EndsWith("="))
                         _TargetUrl += '=';
                 }
@@ -110,8 +110,8 @@ namespace DocumentumAddin
             {
                 if (_AllowMultipleAttachments == null)
                 {
-                    RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\NESS\DCTM_AddIn");
-                    _AllowMultipleAttachments = key.GetValue("MultipleAttachments").ToString();
+                    using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\NESS\DCTM_AddIn"))
+                        _AllowMultipleAttachments = key.GetValue("MultipleAttachments").ToString();
                 }
 
                 return _AllowMultipleAttachments == "1";
@@ -125,8 +125,8 @@ namespace DocumentumAddin
             {
                 if (_LangCode == null)
                 {
-                    RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\NESS\DCTM_AddIn");
-                    _LangCode = key.GetValue("LanguageCode").ToString();
+                    using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\NESS\DCTM_AddIn"))
+                        _LangCode = key.GetValue("LanguageCode").ToString();
                 }
 
                 return _LangCode;

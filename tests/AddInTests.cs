@@ -196,6 +196,11 @@ namespace DocumentumAddin.Tests
             Assert.StartsWith("Revenue: 95", File.ReadAllText(Path.Combine(Utils.TempDir, "report_1.txt")));
             // The dialog, then Process.Start's failure to open the page under Mono.
             Assert.Equal(2, shown.Count);
+
+            // A folder part in an attachment's file name is dropped, so it is saved in the temp folder.
+            MimePart inFolder = new MimePart("text", "plain") { FileName = "Q1/summary.txt", Content = new MimeContent(new MemoryStream(new byte[] { 65 })) };
+            Click("btnImportAttach", Dialog(dialog => dialog.chkAttachmentList.SetItemChecked(0, true), DialogResult.OK), Mail("summary", new Multipart("mixed") { new TextPart("plain") { Text = "x" }, inFolder }));
+            Assert.Equal(new[] { "summary.txt" }, SavedFiles());
         }
 
         [Fact]
