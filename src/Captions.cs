@@ -3,7 +3,7 @@ using Microsoft.Win32;
 using System.Text;
 using System.Reflection;
 using System.Windows.Forms;
-using NotesDocument = Microsoft.Office.Interop.Outlook;
+using Outlook = Microsoft.Office.Interop.Outlook;
 
 namespace DocumentumAddin
 {

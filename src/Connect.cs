@@ -8,7 +8,7 @@ using System.Runtime.InteropServices;
 using Microsoft.Office.Core;
 using Microsoft.Win32;
 using System.Windows.Forms;
-using NotesDocument = Microsoft.Office.Interop.Outlook;
+using Outlook = Microsoft.Office.Interop.Outlook;
 using System.Diagnostics;
 using System.Security.Permissions;
 using System.Security;
@@ -204,7 +204,7 @@ namespace DocumentumAddin
                     }
 
                     // cycle though all samples of the current selection
-                    NotesDocument.Selection sel = applicationObject.ActiveExplorer().Selection;
+                    Outlook.Selection sel = applicationObject.ActiveExplorer().Selection;
                     // Outlook collections are 1-based, so i runs from 1 to Count.
                     for (int i = 1; i <= sel.Count; i++)
                     {
@@ -239,7 +239,7 @@ namespace DocumentumAddin
                         // new suffix.
                         fileName = GetAvailableFileName(origName, exportPath);
                         // save the item as msg
-                        itmTmp.SaveAs(fileName, NotesDocument.OlSaveAsType.olMSG);
+                        itmTmp.SaveAs(fileName, Outlook.OlSaveAsType.olMSG);
 
                         // Releases the item wrapper after saving, so it is not held for the rest
                         // of the loop.
@@ -290,7 +290,7 @@ namespace DocumentumAddin
             try
             {
                 // get the current selection
-                NotesDocument.Selection sel = applicationObject.ActiveExplorer().Selection;
+                Outlook.Selection sel = applicationObject.ActiveExplorer().Selection;
                 // check if there is any selection
                 if (sel.Count < 1) return;
                 // used to store all mail item attachments
@@ -310,7 +310,7 @@ namespace DocumentumAddin
                         {
                             try
                             {
-                                NotesDocument.Attachment tmp = ((NotesDocument.Attachment)itmTmp.Attachments[j]);
+                                Outlook.Attachment tmp = ((Outlook.Attachment)itmTmp.Attachments[j]);
                                 if (Utils.IsAttachmentReal(tmp))
                                 {
                                     AttachmentWrapper item = new AttachmentWrapper(tmp);
@@ -358,7 +358,7 @@ namespace DocumentumAddin
                             for (int j = 0; j < frm.chkAttachmentList.CheckedItems.Count; j++)
                             {
                                 // save attachment to drive
-                                NotesDocument.Attachment att = ((AttachmentWrapper)frm.chkAttachmentList.CheckedItems[j]).getAttachment();
+                                Outlook.Attachment att = ((AttachmentWrapper)frm.chkAttachmentList.CheckedItems[j]).getAttachment();
                                 // Each name gets a fresh path right before its save. For example,
                                 // two attachments named "a.pdf" become "a.pdf" and "a_1.pdf". Any
                                 // folder part of the name is dropped, so the file stays in exportPath.

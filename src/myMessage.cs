@@ -1,5 +1,5 @@
 using System;
-using NotesDocument = Microsoft.Office.Interop.Outlook;
+using Outlook = Microsoft.Office.Interop.Outlook;
 
 namespace DocumentumAddin
 {
