@@ -25,7 +25,7 @@ namespace DocumentumAddin
         /// <summary>
         /// Separates the saved file paths inside the single URL query value.
         /// </summary>
-        const string DELIMETER = "*";
+        const string DELIMITER = "*";
         private Microsoft.Office.Interop.Outlook.Application applicationObject;
         private object addInInstance;
 
@@ -220,7 +220,7 @@ namespace DocumentumAddin
                         try
                         {
                             fileName = itmTmp.Subject;
-                            fileName = Utils.RemoeInvalidFileNameChars(fileName);
+                            fileName = Utils.RemoveInvalidFileNameChars(fileName);
                             if (fileName != "" && fileName != null)
                             {
                                 origName = fileName + ".msg";
@@ -247,7 +247,7 @@ namespace DocumentumAddin
 
                         // append file to request
                         if (filenames != "")
-                            filenames += DELIMETER;
+                            filenames += DELIMITER;
                         filenames += fileName;
 
                     }
@@ -366,7 +366,7 @@ namespace DocumentumAddin
                                 att.SaveAsFile(fileName);
                                 // append file to request
                                 if (filenames != "")
-                                    filenames += DELIMETER;
+                                    filenames += DELIMITER;
                                 // Here each path is escaped on its own, and the delimiter is
                                 // appended unescaped.
                                 filenames += Uri.EscapeDataString(fileName);

@@ -23,7 +23,7 @@ namespace DocumentumAddin
         const string TEMPDIR = "\\SAMPLEVENDOR_DCTM_ADDIN\\temp\\";
 
         //To get ext. chars.
-        public static string RemoeInvalidFileNameChars(string strFileName)
+        public static string RemoveInvalidFileNameChars(string strFileName)
         {
             // Drops every invalid character. For example, "Re: Q1/Q2" becomes "Re Q1Q2". The
             // result can be empty, and a null input throws.

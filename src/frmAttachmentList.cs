@@ -172,7 +172,7 @@ namespace DocumentumAddin
         /// </summary>
         private void frmAttachmentList_Load(object sender, EventArgs e)
         {
-            this.Text = Captions.GetString("frmAttachmanrtList");
+            this.Text = Captions.GetString("frmAttachmentList");
             button1.Text = Captions.GetString("save");
             button2.Text = Captions.GetString("cancel");
 

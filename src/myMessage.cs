@@ -32,7 +32,7 @@ namespace DocumentumAddin
             // subject included, gives "", so displaying the item never throws.
             try
             {
-                return Utils.RemoeInvalidFileNameChars(objMessage.Subject);
+                return Utils.RemoveInvalidFileNameChars(objMessage.Subject);
 
             }
             catch
