@@ -6,7 +6,7 @@ using System.Windows.Forms;
 namespace DocumentumAddin
 {
     /// <summary>
-    /// Sumary description for frmAttachmentList.
+    /// Summary description for frmAttachmentList.
     /// </summary>
     public class frmAttachmentList : System.Windows.Forms.Form
     {
@@ -14,8 +14,8 @@ namespace DocumentumAddin
         /// CheckedListBox used to list all the attachments in the selected mail items 
         /// </summary>
         public System.Windows.Forms.CheckedListBox chkAttachmentList;
-        private System.Windows.Forms.Button button1;
-        private System.Windows.Forms.Button button2;
+        private System.Windows.Forms.Button btnSave;
+        private System.Windows.Forms.Button btnCancel;
         /// <summary>
         /// Required designer variable.
         /// </summary>
@@ -24,7 +24,7 @@ namespace DocumentumAddin
         /// <summary>
         /// Set while unCheckItems runs, so the ItemCheck events it raises do not start it again.
         /// </summary>
-        private bool insideCheckEveryOther = false;
+        private bool insideUnCheckItems = false;
 
         public frmAttachmentList()
         {
@@ -53,8 +53,8 @@ namespace DocumentumAddin
         {
             System.Resources.ResourceManager resources = new System.Resources.ResourceManager(typeof(frmAttachmentList));
             this.chkAttachmentList = new System.Windows.Forms.CheckedListBox();
-            this.button1 = new System.Windows.Forms.Button();
-            this.button2 = new System.Windows.Forms.Button();
+            this.btnSave = new System.Windows.Forms.Button();
+            this.btnCancel = new System.Windows.Forms.Button();
             this.SuspendLayout();
             // 
             // chkAttachmentList
@@ -69,28 +69,28 @@ namespace DocumentumAddin
             this.chkAttachmentList.SelectedIndexChanged += new System.EventHandler(this.chkAttachmentList_SelectedIndexChanged);
             this.chkAttachmentList.ItemCheck += new System.Windows.Forms.ItemCheckEventHandler(this.chkAttachmentList_ItemCheck);
             // 
-            // button1
+            // btnSave
             // 
-            this.button1.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(224)))), ((int)(((byte)(224)))), ((int)(((byte)(224)))));
-            this.button1.DialogResult = System.Windows.Forms.DialogResult.OK;
-            this.button1.ImeMode = System.Windows.Forms.ImeMode.NoControl;
-            this.button1.Location = new System.Drawing.Point(8, 184);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(72, 24);
-            this.button1.TabIndex = 2;
-            this.button1.Text = "&Save";
-            this.button1.Click += new System.EventHandler(this.button1_Click);
+            this.btnSave.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(224)))), ((int)(((byte)(224)))), ((int)(((byte)(224)))));
+            this.btnSave.DialogResult = System.Windows.Forms.DialogResult.OK;
+            this.btnSave.ImeMode = System.Windows.Forms.ImeMode.NoControl;
+            this.btnSave.Location = new System.Drawing.Point(8, 184);
+            this.btnSave.Name = "btnSave";
+            this.btnSave.Size = new System.Drawing.Size(72, 24);
+            this.btnSave.TabIndex = 2;
+            this.btnSave.Text = "&Save";
+            this.btnSave.Click += new System.EventHandler(this.btnSave_Click);
             // 
-            // button2
+            // btnCancel
             // 
-            this.button2.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(224)))), ((int)(((byte)(224)))), ((int)(((byte)(224)))));
-            this.button2.DialogResult = System.Windows.Forms.DialogResult.Cancel;
-            this.button2.ImeMode = System.Windows.Forms.ImeMode.NoControl;
-            this.button2.Location = new System.Drawing.Point(88, 184);
-            this.button2.Name = "button2";
-            this.button2.Size = new System.Drawing.Size(72, 24);
-            this.button2.TabIndex = 3;
-            this.button2.Text = "&Cancel";
+            this.btnCancel.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(224)))), ((int)(((byte)(224)))), ((int)(((byte)(224)))));
+            this.btnCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+            this.btnCancel.ImeMode = System.Windows.Forms.ImeMode.NoControl;
+            this.btnCancel.Location = new System.Drawing.Point(88, 184);
+            this.btnCancel.Name = "btnCancel";
+            this.btnCancel.Size = new System.Drawing.Size(72, 24);
+            this.btnCancel.TabIndex = 3;
+            this.btnCancel.Text = "&Cancel";
             // 
             // frmAttachmentList
             // 
@@ -98,8 +98,8 @@ namespace DocumentumAddin
             this.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(236)))), ((int)(((byte)(239)))), ((int)(((byte)(240)))));
             this.ClientSize = new System.Drawing.Size(256, 214);
             this.ControlBox = false;
-            this.Controls.Add(this.button2);
-            this.Controls.Add(this.button1);
+            this.Controls.Add(this.btnCancel);
+            this.Controls.Add(this.btnSave);
             this.Controls.Add(this.chkAttachmentList);
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.Name = "frmAttachmentList";
@@ -118,7 +118,7 @@ namespace DocumentumAddin
         /// </summary>
         private void chkAttachmentList_ItemCheck(object sender, System.Windows.Forms.ItemCheckEventArgs e)
         {
-            if (!insideCheckEveryOther)
+            if (!insideUnCheckItems)
                 if (!Utils.AllowMultipleAttachments)
                     unCheckItems();
         }
@@ -126,7 +126,7 @@ namespace DocumentumAddin
         {
             // SetItemCheckState raises ItemCheck again. The flag stops that nested call from
             // running this loop, and it is reset in finally even when a call fails.
-            insideCheckEveryOther = true;
+            insideUnCheckItems = true;
             try
             {
                 for (int i = 0; i < chkAttachmentList.Items.Count; i++)
@@ -143,15 +143,15 @@ namespace DocumentumAddin
             }
             finally
             {
-                insideCheckEveryOther = false;
+                insideUnCheckItems = false;
             }
 
         }
         /// <summary>
-        /// The OK result comes from button1's DialogResult, which ends ShowDialog without code
+        /// The OK result comes from btnSave's DialogResult, which ends ShowDialog without code
         /// here.
         /// </summary>
-        private void button1_Click(object sender, System.EventArgs e)
+        private void btnSave_Click(object sender, System.EventArgs e)
         {
 
         }
@@ -173,8 +173,8 @@ namespace DocumentumAddin
         private void frmAttachmentList_Load(object sender, EventArgs e)
         {
             this.Text = Captions.GetString("frmAttachmentList");
-            button1.Text = Captions.GetString("save");
-            button2.Text = Captions.GetString("cancel");
+            btnSave.Text = Captions.GetString("save");
+            btnCancel.Text = Captions.GetString("cancel");
 
 
         }
