@@ -203,7 +203,7 @@ namespace DocumentumAddin
                         Directory.CreateDirectory(exportPath);
                     }
 
-                    // cycle though all samples of the current selection
+                    // cycle through all items of the current selection
                     Outlook.Selection sel = applicationObject.ActiveExplorer().Selection;
                     // Outlook collections are 1-based, so i runs from 1 to Count.
                     for (int i = 1; i <= sel.Count; i++)
@@ -253,9 +253,8 @@ namespace DocumentumAddin
                     }
 
                     // open browser and attach all files stored in sel
-                    string tmpTargetUrl = Utils.TargetUrl + Uri.EscapeDataString(filenames);
                     // Starting a URL through the shell opens it in the default browser.
-                    Process.Start(tmpTargetUrl);
+                    Process.Start(Utils.TargetUrl + Uri.EscapeDataString(filenames));
 
                 }
             }
@@ -294,8 +293,8 @@ namespace DocumentumAddin
                 // check if there is any selection
                 if (sel.Count < 1) return;
                 // used to store all mail item attachments
-                System.Collections.Generic.List<AttachmentWrapper> arrayList = new System.Collections.Generic.List<AttachmentWrapper>();
-                // cycle trough all selected items pickup all attachments
+                System.Collections.Generic.List<AttachmentWrapper> attachments = new System.Collections.Generic.List<AttachmentWrapper>();
+                // cycle through all selected items and pick up all attachments
                 for (int i = 1; i < sel.Count + 1; i++)
                 {
                     OutlookItem itmTmp = new OutlookItem(sel[i]);
@@ -310,11 +309,11 @@ namespace DocumentumAddin
                         {
                             try
                             {
-                                Outlook.Attachment tmp = ((Outlook.Attachment)itmTmp.Attachments[j]);
-                                if (Utils.IsAttachmentReal(tmp))
+                                Outlook.Attachment attachment = itmTmp.Attachments[j];
+                                if (Utils.IsAttachmentReal(attachment))
                                 {
-                                    AttachmentWrapper item = new AttachmentWrapper(tmp);
-                                    arrayList.Add(item);
+                                    AttachmentWrapper item = new AttachmentWrapper(attachment);
+                                    attachments.Add(item);
                                 }
                             }
                             catch (Exception e)
@@ -326,7 +325,7 @@ namespace DocumentumAddin
                     }
                 }
                 // check if we've got any attachments
-                if (arrayList.Count == 0) return;
+                if (attachments.Count == 0) return;
 
                 // display the attach. selector frmAttachmentList
                 frmAttachmentList frm = new frmAttachmentList();
@@ -335,7 +334,7 @@ namespace DocumentumAddin
                 try
                 {
                     //fill the attach. list
-                    frm.chkAttachmentList.Items.AddRange(arrayList.ToArray());
+                    frm.chkAttachmentList.Items.AddRange(attachments.ToArray());
 
                     // the path to export the attachments to
                     string exportPath = Utils.TempDir;

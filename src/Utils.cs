@@ -135,23 +135,23 @@ namespace DocumentumAddin
 
         public static bool IsAttachmentReal(Microsoft.Office.Interop.Outlook.Attachment attachment)
         {
-            // An attachment counts as real when the second property does not start with its file
-            // name and the flag is not 4.
+            // An attachment counts as real when its content id does not start with its file
+            // name and its attach flags are not 4.
             Microsoft.Office.Interop.Outlook.PropertyAccessor olPA = attachment.PropertyAccessor;
-            string tempStr = "";
+            string contentId = "";
             bool retVal = false;
             try
             {
-                int tempFlg = olPA.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x37140003");
-                tempStr = olPA.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x3712001E");
+                int attachFlags = olPA.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x37140003");
+                contentId = olPA.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x3712001E");
 
-                if (!tempStr.StartsWith(attachment.FileName) && tempFlg != 4)
+                if (!contentId.StartsWith(attachment.FileName) && attachFlags != 4)
                     retVal = true;
             }
             catch (Exception)
             {
                 // When a property cannot be read, only by-value attachments count as real.
-                if (attachment.Type == Microsoft.Office.Interop.Outlook.OlAttachmentType.olByValue && tempStr == "")
+                if (attachment.Type == Microsoft.Office.Interop.Outlook.OlAttachmentType.olByValue && contentId == "")
                     retVal = true;
                 else
                     retVal = false;
